@@ -1,0 +1,37 @@
+using UnityEngine;
+
+public class EffectSounds : MonoBehaviour {
+    public static EffectSounds instance;
+    public AudioClip[] sounds;
+    public static bool isActive;
+
+    void Awake()
+    {
+        if (instance == null)
+        {
+            instance = this;
+        }
+    }
+
+    public void CheckSetting()
+    {
+        if (PlayerPrefs.GetInt("Sound") == 1)
+        {
+            isActive = true;
+        }
+        else
+        {
+            isActive = false;
+        }
+    }
+
+    public void PlaySound(int soundId)
+    {
+        if (isActive)
+        {
+            GetComponent<AudioSource>().Stop();
+            GetComponent<AudioSource>().clip = sounds[soundId];
+            GetComponent<AudioSource>().Play();
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class SoundAndMusic : Singleton<SoundAndMusic>
+{
+    void Start()
+    {
+
+    }
+
+    void Update()
+    {
+
+    }
+}

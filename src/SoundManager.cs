@@ -1,0 +1,38 @@
+using UnityEngine;
+
+public class SoundManager : MonoBehaviour
+{
+    public static SoundManager instance;
+    public AudioClip[] sounds;
+    public static bool isActive;
+
+    void Awake()
+    {
+        if (instance == null)
+        {
+            instance = this;
+        }
+    }
+
+    public void CheckSetting()
+    {
+        if (PlayerPrefs.GetInt("Sound") == 1)
+        {
+            isActive = true;
+        }
+        else
+        {
+            isActive = false;
+        }
+    }
+
+    public void PlaySound(int soundId)
+    {
+        if (PlayerPrefs.GetInt("Sound") == 1)
+        {
+            GetComponent<AudioSource>().Stop();
+            GetComponent<AudioSource>().clip = sounds[soundId];
+            GetComponent<AudioSource>().Play();
+        }
+    }
+}
