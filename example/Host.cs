@@ -7,15 +7,14 @@ using UnityEngine.UI;
 /// <summary>What the player does, done through the camera, the mouse and the buttons as Unity's host would feed them.</summary>
 public static class Host
 {
-    /// <summary>Loads the splash and runs frames until the game's first level is on the board.</summary>
+    /// <summary>Loads the splash and runs frames until the game (scene 1, after 2 s) has its first level on the board.</summary>
     public static void Start(string prefsFile)
     {
         Engine.Reset();
         PlayerPrefs.path = prefsFile;
         Scenes.Register();
         SceneManager.LoadScene(0);
-        for (int i = 0; i < 600 && (GameController.instance == null || !PatternController.gamePlay); i++) Engine.Frame();
-        Wait(0.5f);
+        Wait(3);
     }
 
     public static void Wait(float seconds) => Engine.RunSeconds(seconds);
