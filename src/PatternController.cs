@@ -72,16 +72,16 @@ public class PatternController : MonoBehaviour
             {
                 showAds = true;
             }
-            else if (lastSubmittedLevel > 20 && lastSubmittedLevel < 80 && (lastSubmittedLevel % 10 == 0 || showAds == true))
+            else if (lastSubmittedLevel > 20 && lastSubmittedLevel < 80 && (lastSubmittedLevel % 10 == 0 || showInterstitialAd == true))
             {
                 showAds = true;
             }
 
-            else if (lastSubmittedLevel >= 80 && lastSubmittedLevel < 160 && (lastSubmittedLevel % 7 == 0 || showAds == true))
+            else if (lastSubmittedLevel >= 80 && lastSubmittedLevel < 160 && (lastSubmittedLevel % 7 == 0 || showInterstitialAd == true))
             {
                 showAds = true;
             }
-            else if (lastSubmittedLevel >= 160 && (lastSubmittedLevel % 5 == 0 || showAds == true))
+            else if (lastSubmittedLevel >= 160 && (lastSubmittedLevel % 5 == 0 || showInterstitialAd == true))
             {
                 showAds = true;
             }

@@ -96,18 +96,20 @@ public class RuleTests : GameTest
     }
 
     [Theory]
-    [InlineData(14, true, false)]
-    [InlineData(44, true, false)]
-    [InlineData(149, true, false)]
-    [InlineData(99, false, false)]
-    [InlineData(19, false, true)]
-    [InlineData(29, false, true)]
-    [InlineData(30, false, false)]
-    [InlineData(83, false, true)]
-    [InlineData(164, false, true)]
-    public void RateUsAndInterstitialsFollowTheLevelReached(int finished, bool rateUs, bool interstitial)
+    [InlineData(14, true, false, 0)]
+    [InlineData(44, true, false, 0)]
+    [InlineData(149, true, false, 0)]
+    [InlineData(99, false, false, 0)]
+    [InlineData(19, false, true, 0)]
+    [InlineData(29, false, true, 0)]
+    [InlineData(30, false, false, 0)]
+    [InlineData(30, false, true, 121)]
+    [InlineData(83, false, true, 0)]
+    [InlineData(164, false, true, 0)]
+    public void RateUsAndInterstitialsFollowTheLevelReachedAndTheAdTimer(int finished, bool rateUs, bool interstitial, float played)
     {
         Start(level: finished);
+        Host.Wait(played);
         Pattern.LevelFinish();
         Host.Wait(1);
         var panel = GameObject.Find("RateUsPanel").GetComponent<RateUsController>().rateUsPanel;
