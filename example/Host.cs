@@ -14,7 +14,9 @@ public static class Host
         PlayerPrefs.path = prefsFile;
         Scenes.Register();
         SceneManager.LoadScene(0);
-        Wait(3);
+        Wait(1);
+        Console.WriteLine($"splash: logo alpha {GameObject.Find("Logo").GetComponent<Image>().color.a:0.00}");
+        Wait(2);
     }
 
     public static void Wait(float seconds) => Engine.RunSeconds(seconds);

@@ -168,7 +168,7 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
-        public readonly Dictionary<string, bool> parameters = new Dictionary<string, bool>();
+        readonly Dictionary<string, bool> parameters = new Dictionary<string, bool>();
         public void SetBool(string name, bool value) => parameters[name] = value;
         public void SetTrigger(string name) => parameters[name] = true;
     }

@@ -50,8 +50,6 @@ namespace UnityEngine
             foreach (var type in types.Where(t => !typeof(Transform).IsAssignableFrom(t))) AddComponent(type);
         }
 
-        public GameObject() : this("New Game Object") { }
-
         public bool activeSelf => active;
         public bool activeInHierarchy => active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
         public GameObject gameObject => this;
@@ -114,7 +112,7 @@ namespace UnityEngine
         public Vector3 localPosition, localEulerAngles;
         public Vector3 localScale = Vector3.one;
 
-        public Transform parent { get => parentTransform; set => SetParent(value); }
+        public Transform parent => parentTransform;
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
         public Transform Find(string n) => children.FirstOrDefault(c => c.name == n);
@@ -250,7 +248,7 @@ namespace UnityEngine
         internal static Action pendingLoad;
 
         /// <summary>Runs a scene builder; Awake waits until it has set every field.</summary>
-        public static void Build(Action builder)
+        internal static void Build(Action builder)
         {
             building = true;
             try { builder(); }

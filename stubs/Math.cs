@@ -50,6 +50,5 @@ namespace UnityEngine
     {
         static readonly System.Random random = new System.Random(1);
         public static int Range(int min, int max) => random.Next(min, max);
-        public static float Range(float min, float max) => min + (float)random.NextDouble() * (max - min);
     }
 }
