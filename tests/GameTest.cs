@@ -52,8 +52,9 @@ public abstract class GameTest : IDisposable
         WaitFor(() => RoadWhole && Camera.main.GetComponent<InputController>().isActive);
         Host.Wait(0.5f);
         int level = Pattern.lastSubmittedLevel;
+        var grid = Board.allObjects;
         Assert.True(Host.Tap(StartCell.row, StartCell.column));
-        WaitFor(() => Pattern.lastSubmittedLevel != level);
+        WaitFor(() => Pattern.lastSubmittedLevel != level || Board.allObjects != grid);
         Host.Wait(2);
     }
 }
