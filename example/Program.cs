@@ -26,7 +26,7 @@ while ((line = Console.ReadLine()) != null)
         };
         if (!done) Console.WriteLine("unknown command: " + line);
     }
-    catch (FormatException)
+    catch (Exception e) when (e is FormatException || e is OverflowException)
     {
         Console.WriteLine("unknown command: " + line);
     }

@@ -75,7 +75,6 @@ public class RateUsController : MonoBehaviour
             Answers.LogCustom("Rate us clicked." + rateIndex);
             string url = "market://details?id=com.torvidex.roadhero";
             Application.OpenURL(url);
-            Answers.LogCustom("Rate us clicked." + rateIndex);
         }
 
         PlayerPrefs.SetInt(Constants.rateUs, 1);
