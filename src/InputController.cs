@@ -331,9 +331,9 @@ public class InputController : MonoBehaviour
         });
 
 
-        Color tempColorRed = tempTargetObject.Find("Ground").GetComponent<SpriteRenderer>().color;
+        Color tempColor = tempTargetObject.Find("Ground").GetComponent<SpriteRenderer>().color;
         tempTargetObject.Find("Ground").GetComponent<SpriteRenderer>().color = tempCurrentObject.Find("Ground").GetComponent<SpriteRenderer>().color;
-        tempCurrentObject.Find("Ground").GetComponent<SpriteRenderer>().color = tempColorRed;
+        tempCurrentObject.Find("Ground").GetComponent<SpriteRenderer>().color = tempColor;
     }
 
     public bool Copy(bool withAutoSolve = false)

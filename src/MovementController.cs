@@ -51,11 +51,11 @@ public class MovementController : MonoBehaviour
         roadParts.Clear();
         currentCellObject = patternScript.touchedCells[0].GetComponent<CellObject>();
         string tempCheckParts = currentCellObject.CheckRoadPart("3");
-        int rotatePlate = 0;
+        int stepCount = 0;
         roadParts.Add(currentCellObject.gameObject);
-        while (tempCheckParts != string.Empty && (rotatePlate < 40))
+        while (tempCheckParts != string.Empty && (stepCount < 40))
         {
-            rotatePlate++;
+            stepCount++;
             if (currentCellObject.gameObject == patternScript.touchedCells[patternScript.touchedCells.Count - 1].gameObject)
             {
                 Debug.Log("Final");

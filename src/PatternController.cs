@@ -118,7 +118,7 @@ public class PatternController : MonoBehaviour
 
         patternScript = GetComponent<PatternScript>();
         GetGridData();
-        selectedGrid = SelecGridFromGridPool(currentGridData.rowCount * currentGridData.columnCount);
+        selectedGrid = SelectGridFromGridPool(currentGridData.rowCount * currentGridData.columnCount);
         selectedGrid.SetParent(map);
         selectedGrid.SetSiblingIndex(0);
         selectedGrid.localPosition = Vector2.zero;
@@ -163,12 +163,12 @@ public class PatternController : MonoBehaviour
     }
 
 
-    private Transform SelecGridFromGridPool(int cellSize = 16)
+    private Transform SelectGridFromGridPool(int cellCount = 16)
     {
         Transform selectedTransform = null;
         for (int i = 0; i < gridPool.childCount; i++)
         {
-            if (gridPool.GetChild(i).childCount == cellSize)
+            if (gridPool.GetChild(i).childCount == cellCount)
             {
                 selectedTransform = gridPool.GetChild(i);
                 break;
@@ -241,7 +241,7 @@ public class PatternController : MonoBehaviour
         patternScript = GetComponent<PatternScript>();
         
         
-        secondGrid = SelecGridFromGridPool(currentGridData.rowCount * currentGridData.columnCount);
+        secondGrid = SelectGridFromGridPool(currentGridData.rowCount * currentGridData.columnCount);
         
         float downPosition = selectedGrid.GetChild(0).position.y - secondGrid.GetChild(secondGrid.childCount - 1).position.y;
         float upPosition= 0;

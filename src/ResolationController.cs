@@ -16,9 +16,9 @@ public class ResolationController : MonoBehaviour {
         screenRatio = (float)Screen.width / (float)Screen.height;
         screenPos = Camera.main.ScreenToWorldPoint (new Vector3 (Screen.width, Screen.height, 0));
 
-        float girdWidth = columnCount * cellWidth;
-        Debug.Log("GirdWidth: " + girdWidth);
-        if(screenPos.x * 2 < girdWidth && columnCount > 4)
+        float gridWidth = columnCount * cellWidth;
+        Debug.Log("GridWidth: " + gridWidth);
+        if(screenPos.x * 2 < gridWidth && columnCount > 4)
         {
             if(screenRatio < 0.56f)
             {
