@@ -418,16 +418,12 @@ public class InputController : MonoBehaviour
         int firstCellRowIndex = firstCellObject.row;
         int firstCellColumnIndex = firstCellObject.column;
         Vector3 firstCellTargetPos = firstCellObject.targetPosition;
-        Vector3 firstCellLocalPos = firstCellObject.transform.localPosition;
-        int lastCellSiblingIndex = firstCellObject.siblingIndex;
 
         CellObject secondCellObject = secondObject.GetComponent<CellObject>();
         int secondCellSiblingIndex = secondCellObject.siblingIndex;
         int secondCellRowIndex = secondCellObject.row;
         int secondCellColumnIndex = secondCellObject.column;
         Vector3 secondCellTargetPos = secondCellObject.targetPosition;
-        Vector3 secondCellLocalPos = secondCellObject.transform.localPosition;
-        int lastCellSiblingIndex2 = secondCellObject.siblingIndex;
 
 
         if (firstCellSiblingIndex < secondCellSiblingIndex)

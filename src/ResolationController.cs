@@ -13,7 +13,7 @@ public class ResolationController : MonoBehaviour {
 	
     public void CheckGridResolation(int columnCount)
     {
-        screenRatio = (float)Screen.width / (float)Screen.height;
+        screenRatio = (float)Screen.width / Screen.height;
         screenPos = Camera.main.ScreenToWorldPoint (new Vector3 (Screen.width, Screen.height, 0));
 
         float gridWidth = columnCount * cellWidth;
