@@ -5,13 +5,13 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>One test a job of DESIGN.md's list, driven as a player does.</summary>
-public class JobTests : GameTest
+/// <summary>Each part of the game driven as a player does.</summary>
+public class PlayTests : GameTest
 {
     static Transform Find(string name) => GameObject.Find(name).transform;
 
     [Fact]
-    public void Job01_SplashFadesTheLogoInAndOpensTheGame()
+    public void SplashFadesTheLogoInAndOpensTheGame()
     {
         Engine.Reset();
         PlayerPrefs.path = null;
@@ -27,7 +27,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job02_ALevelOpensFromTheSavedProgress()
+    public void ALevelOpensFromTheSavedProgress()
     {
         Start(level: 12);
         Assert.Equal("12", Pattern.levelIndexText.text);
@@ -37,7 +37,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job03_DraggingSwapsMovableTilesAndSendsOtherDropsBack()
+    public void DraggingSwapsMovableTilesAndSendsOtherDropsBack()
     {
         Start(level: 0);
         var movable = Enumerable.Range(0, 12).Select(AtPlace).Where(c => !c.isStaticPart).ToList();
@@ -58,7 +58,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job04_AWholeRoadIsWalkedCoinsBecomeGemsAndTheNextLevelSlidesIn()
+    public void AWholeRoadIsWalkedCoinsBecomeGemsAndTheNextLevelSlidesIn()
     {
         Start(level: 0, gems: 100);
         int coins = GameController.instance.activeCoinObjects.Count;
@@ -75,7 +75,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job05_AHintPlacesAndLocksOneTileFor25Gems()
+    public void AHintPlacesAndLocksOneTileFor25Gems()
     {
         Start(level: 0, gems: 24);
         Host.Click("CopyButton");
@@ -95,7 +95,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job06_AutoSolvePlacesEveryTileFor100Gems()
+    public void AutoSolvePlacesEveryTileFor100Gems()
     {
         Start(level: 3, gems: 130);
         Assert.False(RoadWhole);
@@ -105,7 +105,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job07_TheTutorialShowsADragThenATapUntilTheFirstRoadIsWalked()
+    public void TheTutorialShowsADragThenATapUntilTheFirstRoadIsWalked()
     {
         Start(level: 0, gems: 100, tutorialDone: false);
         var hand = Find("TutorialHand");
@@ -122,7 +122,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job08_AfterTheLastLevelTheFinishPanelOffersRandomLevels()
+    public void AfterTheLastLevelTheFinishPanelOffersRandomLevels()
     {
         Start(level: 309);
         Assert.True(Find("GameFinishPanel").gameObject.activeSelf);
@@ -134,7 +134,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job09_RateUsShowsAtLevel15AndRatingAbove3OpensTheStorePage()
+    public void RateUsShowsAtLevel15AndRatingAbove3OpensTheStorePage()
     {
         Start(level: 14, gems: 100);
         int coins = GameController.instance.activeCoinObjects.Count;
@@ -150,7 +150,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job10_AnInterstitialShowsAfterLevel20IsReached()
+    public void AnInterstitialShowsAfterLevel20IsReached()
     {
         Start(level: 19, gems: 100);
         SolveAndWalk();
@@ -158,7 +158,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job11_TheRewardCharacterComesAfter100SecondsAndWatchingGives100Gems()
+    public void TheRewardCharacterComesAfter100SecondsAndWatchingGives100Gems()
     {
         Start(level: 1);
         var character = (RectTransform)Find("RewardCharacter");
@@ -172,7 +172,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job11_ClosingTheRewardCharacterHidesItUntilTheGameIsOpenedAgain()
+    public void ClosingTheRewardCharacterHidesItUntilTheGameIsOpenedAgain()
     {
         Start(level: 1);
         var character = (RectTransform)Find("RewardCharacter");
@@ -184,7 +184,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job12_TheStoreShowsPricesAndRefusesToSell()
+    public void TheStoreShowsPricesAndRefusesToSell()
     {
         Start(level: 1);
         Assert.Equal("0.99 USD", Find("BuyButton1").Find("Price").GetComponent<Text>().text);
@@ -194,7 +194,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job13_SoundAndMusicButtonsSwitchSoundsAndMusic()
+    public void SoundAndMusicButtonsSwitchSoundsAndMusic()
     {
         Start(level: 1);
         var music = MusicManager.instance.GetComponent<AudioSource>();
@@ -210,7 +210,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job14_TheThemeSetsRoadAndHintButtonSprites()
+    public void TheThemeSetsRoadAndHintButtonSprites()
     {
         Start(level: 10);
         var roadSprites = Board.touchedCells.Select(t => t.transform.Find("Road").GetComponent<SpriteRenderer>().sprite.name).ToList();
@@ -220,7 +220,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job15_AGridWiderThanTheScreenZoomsTheCameraOut()
+    public void AGridWiderThanTheScreenZoomsTheCameraOut()
     {
         Start(level: 150);
         Host.Wait(1);
@@ -228,7 +228,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job16_MainFunctionsCopyComponentAndSeededShuffle()
+    public void MainFunctionsCopyComponentAndSeededShuffle()
     {
         Engine.Reset();
         var original = new GameObject("Original").AddComponent<CellObject>();
